@@ -8,9 +8,22 @@ using Microsoft.EntityFrameworkCore.Migrations;
 
 namespace Migrations.Workflow.Migrations
 {
-    [DbContext(typeof(WorkflowContext))]
-    [Migration("20230719104406_removeAccountFromDivision")]
     public partial class removeAccountFromDivision : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.DropColumn(
+                name: "AccountCode",
+                table: "Divisions");
+        }
+
+        protected override void Down(MigrationBuilder migrationBuilder)
+        {
+            migrationBuilder.AddColumn<int>(
+                name: "AccountCode",
+                table: "Divisions",
+                type: "int",
+                nullable: true);
+        }
     }
 }

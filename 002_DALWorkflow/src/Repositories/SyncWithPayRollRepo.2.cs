@@ -1,10 +1,8 @@
-using DAL.Base;
 using Dapper;
-using DAL.PLCSession.IRepositories;
 using SharedKernel;
 using DALTATO.Dapper;
+using DAL.Workflow.Enums;
 using DAL.Workflow.IRepositories;
-using DAL.Workflow.Common;
 using DAL.Workflow.Models;
 using System;
 using System.Linq;
@@ -321,6 +319,15 @@ namespace DAL.Workflow.Repositories
         /// </summary>
         public void SyncOverTimeSymphonyRequestWithPayRoll(string connectionString, string payrollConnectionString, long overTimeRequestId)
         {
+            SyncOverTimeSymphonyRequestWithPayRoll(connectionString, payrollConnectionString, overTimeRequestId, "WF_OverTimeSymphonyRequest");
+        }
+
+        /// <summary>
+        /// The Symphony path on a given branch table: WF_OverTimeSymphonyRequest, or WF_OverTimeRequest
+        /// for SyncOverTimeRequestWithPayRoll.
+        /// </summary>
+        private void SyncOverTimeSymphonyRequestWithPayRoll(string connectionString, string payrollConnectionString, long overTimeRequestId, string branchTable)
+        {
 
             StringBuilder stb = new StringBuilder();
 
@@ -331,7 +338,7 @@ namespace DAL.Workflow.Repositories
             stb.Append("RequestReason, RequestDate, MinutesCount, RecordLastChangeBy, RecordChangeDate, Closed, ");
             stb.Append("RequestDateHijri, PYear, Period, MainType, TimeFrom, TimeTo, OvertimeTypeCode, ");
             stb.Append("MinutesCountAfterFactor, Cost, HoursCountAfterFactor, SectionCode, SectionCodeRequest ");
-            stb.Append("FROM dbo.WF_OverTimeSymphonyRequest ");
+            stb.Append($"FROM dbo.{branchTable} ");
             stb.Append(" WHERE DepartmentApproval=1 and IsSynced=0 ");
 
 
@@ -410,7 +417,7 @@ namespace DAL.Workflow.Repositories
                 }
 
                 // Executed after the scope ends, outside the payroll transaction.
-                DapperDataLayer.Execute(connectionString, $@"update WF_OverTimeSymphonyRequest set  IsSynced =1 where OverTimeRequestId={overTimeRequest.OverTimeRequestId}");
+                DapperDataLayer.Execute(connectionString, $@"update {branchTable} set  IsSynced =1 where OverTimeRequestId={overTimeRequest.OverTimeRequestId}");
             }
 
 

@@ -1,5 +1,6 @@
 using Dapper;
 using DAL.Workflow.ApplicationContext;
+using DAL.Workflow.Enums;
 using DAL.Workflow.IRepositories;
 using DAL.Workflow.Models;
 using Microsoft.EntityFrameworkCore;
@@ -11,7 +12,7 @@ using System.Linq;
 using System.Text;
 using System.Transactions;
 using SST.ArchitectureBase;
-using SST.Dapper;
+using DALTATO.Dapper;
 
 namespace DAL.Workflow.Repositories
 {
@@ -471,7 +472,7 @@ namespace DAL.Workflow.Repositories
                             ContractExpireDate = request.ContractExpiryDate,
                             ContractDateHijri = request.ContractDateHijri,
                             ContractExpireDateHijri = request.ContractExpiryDateHijri,
-                            MDT = request.MDT
+                            MDT = rehireModel.MDT
                         };
                         results += connection.Execute(insert1.ToString(), employee);
                     }
@@ -601,6 +602,212 @@ namespace DAL.Workflow.Repositories
                 // transaction.
                 UpdateMasterRequestIsSync(connectionString, request.MasterRequestCode);
             }
+        }
+
+        /// <summary>
+        /// Adds the budget row (PositionCode, SectionCode) of the given budget request unless
+        /// payroll already holds that pair, as SaveNewJobRequest's budget step does.
+        /// </summary>
+        private void SaveBudgetRequest(long requestId, string connectionString, string payrollConnectionString)
+        {
+            SaveMasterRequests<BudgetRequestModel>(connectionString, payrollConnectionString, (byte)MainTypes.Approval, requestId,
+                RequestTypeIds.BudgetRequest, "WF_BudgetRequest", "PositionCode,SectionCode",
+                (connection, request) => connection.Query<string>(" SELECT PositionCode from dbo.Budget where PositionCode=@PositionCode and SectionCode=@SectionCode ", request).Any()
+                    ? 0
+                    : connection.Execute("INSERT INTO dbo.Budget (PositionCode, SectionCode, MDT) VALUES (@PositionCode, @SectionCode, @MDT)", request));
+        }
+
+        /// <summary>
+        /// Removes the budget row that the given budget request added, whatever its IsSynced.
+        /// </summary>
+        private void CancelBudgetRequest(long requestId, string connectionString, string payrollConnectionString)
+        {
+            var budgets = DapperDataLayer.Query<BudgetRequestModel>(connectionString,
+                " SELECT MasterRequestCode,PositionCode,SectionCode FROM dbo.WF_BudgetRequest where MasterRequestCode=@MasterRequestCode ",
+                new { MasterRequestCode = requestId }).ToList();
+            foreach (var budget in budgets)
+            {
+                DapperDataLayer.Execute(payrollConnectionString, " Delete from dbo.Budget where PositionCode=@PositionCode and SectionCode=@SectionCode ", budget);
+            }
+        }
+
+        /// <summary>
+        /// Sets the back-to-work date on the payroll vacation request that the branch vacation
+        /// request became.
+        /// </summary>
+        private void SaveBackToWorkRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveMasterRequests<BackToWorkRequestModel>(connectionString, payrollConnectionString, mainType, requestId,
+                RequestTypeIds.BackToWork, "WF_BackToWorkRequest", "EmployeeCode,VacationRequestId,BackToWorkDate",
+                (connection, request) => connection.Execute("update dbo.VacationRequest set BackToWorkDate=@BackToWorkDate where WebLinkSerial=@VacationRequestId", request));
+        }
+
+        private void SaveSocialCareRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveTransactionRequests(connectionString, payrollConnectionString, mainType, requestId, RequestTypeIds.SocialCare, "WF_SocialCareRequest", "Web SocialCareRequest");
+        }
+
+        private void SaveAssignmentRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveMasterRequests<AssignmentRequestModel>(connectionString, payrollConnectionString, mainType, requestId,
+                RequestTypeIds.Assignment, "WF_AssignmentRequest", "EmployeeCode,PositionCode,SectionCode,FromDate,ToDate",
+                (connection, request) =>
+                {
+                    request.Serial = NextSerial(connection, "Assignments");
+                    return InsertRow(connection, "Assignments", "Serial, EmployeeCode, PositionCode, SectionCode, FromDate, ToDate, MDT", request);
+                });
+        }
+
+        /// <summary>
+        /// The transfer row keeps the employee's old codes, read from payroll Employees before the
+        /// employee is moved to the new ones in the same transaction.
+        /// </summary>
+        private void SaveTransferRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveMasterRequests<TransferRequestModel>(connectionString, payrollConnectionString, mainType, requestId,
+                RequestTypeIds.Transfer, "WF_TransferRequest", "EmployeeCode,LocationCode,DivisionCode,DepartmentCode,SectionCode,TransferDate",
+                (connection, request) =>
+                {
+                    request.Serial = NextSerial(connection, "Transfers");
+                    var results = InsertRow(connection, "Transfers",
+                        "Serial, EmployeeCode, LocationCodeOld, LocationCodeNew, DivisionCodeOld, DivisionCodeNew, DepartmentCodeOld, DepartmentCodeNew, SectionCodeOld, SectionCodeNew, TransferDate, MDT", request,
+                        " SELECT @Serial, EmployeeCode, LocationCode, @LocationCode, DivisionCode, @DivisionCode, DepartmentCode, @DepartmentCode, SectionCode, @SectionCode, @TransferDate, @MDT FROM dbo.Employees where EmployeeCode=@EmployeeCode ");
+                    return results + connection.Execute("UPDATE dbo.Employees SET LocationCode=@LocationCode, DivisionCode=@DivisionCode, DepartmentCode=@DepartmentCode, SectionCode=@SectionCode, MDT=@MDT WHERE EmployeeCode=@EmployeeCode", request);
+                });
+        }
+
+        private void SaveMonthlyEffectsRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveTransactionRequests(connectionString, payrollConnectionString, mainType, requestId, RequestTypeIds.MonthlyEffects, "WF_MonthlyEffectsRequest", "Web MonthlyEffectsRequest");
+        }
+
+        private void SaveTimeSheetRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveMasterRequests<TimeSheetRequestModel>(connectionString, payrollConnectionString, mainType, requestId,
+                RequestTypeIds.TimeSheet, "WF_TimeSheetRequest", "EmployeeCode,PYear,Period,WorkDays,AbsenceDays",
+                (connection, request) =>
+                {
+                    request.Serial = NextSerial(connection, "TimeSheets");
+                    return InsertRow(connection, "TimeSheets", "Serial, EmployeeCode, PYear, Period, WorkDays, AbsenceDays, MDT", request);
+                });
+        }
+
+        private void SaveBonusRequestRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveTransactionRequests(connectionString, payrollConnectionString, mainType, requestId, RequestTypeIds.BonusRequestRequest, "WF_BonusRequest", "Web BonusRequest");
+        }
+
+        /// <summary>
+        /// Bonus requests whose rows were made from an appraisal.
+        /// </summary>
+        private void SaveBonusRequestRequestFromAppraisal(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveTransactionRequests(connectionString, payrollConnectionString, mainType, requestId, RequestTypeIds.BonusRequestRequest, "WF_BonusRequestAppraisal", "Web BonusRequestAppraisal");
+        }
+
+        /// <summary>
+        /// Changes each of the employee's data that the request gives; the others keep their value.
+        /// </summary>
+        private void SaveChangeEmployeeDataRequest(string connectionString, string payrollConnectionString, byte mainType, long requestId)
+        {
+            SaveMasterRequests<ChangeEmployeeDataRequestModel>(connectionString, payrollConnectionString, mainType, requestId,
+                RequestTypeIds.ChangeEmployeeDataRequest, "WF_ChangeEmployeeDataRequest", "EmployeeCode,Mobile,Email,CurrentAddress,MaritalCode",
+                (connection, request) => connection.Execute("UPDATE dbo.Employees SET Mobile=isnull(@Mobile, Mobile), Email=isnull(@Email, Email), " +
+                    "CurrentAddress=isnull(@CurrentAddress, CurrentAddress), MaritalCode=isnull(@MaritalCode, MaritalCode), MDT=@MDT WHERE EmployeeCode=@EmployeeCode", request));
+        }
+
+        /// <summary>
+        /// Adds one payroll transaction a detail row, into WebTransactions or Transactions by
+        /// ConfigParameter SyncUsedWebTransaction (missing or unreadable: WebTransactions).
+        /// </summary>
+        private void SaveTransactionRequests(string connectionString, string payrollConnectionString, byte mainType, long requestId,
+            RequestTypeIds requestType, string detailTable, string addBy)
+        {
+            var isWebTransaction = true;
+            try
+            {
+                var configValue = DapperDataLayer.Query<string>(connectionString, " Select ConfigValue from ConfigParameter where configkey=@ConfigKey ",
+                    new { ConfigKey = Convert.ToString(ConfigParametersKeys.SyncUsedWebTransaction) }).FirstOrDefault();
+                isWebTransaction = configValue == null || Convert.ToBoolean(configValue);
+            }
+            catch (Exception)
+            {}
+
+            SaveMasterRequests<TransactionRequestModel>(connectionString, payrollConnectionString, mainType, requestId,
+                requestType, detailTable, "EmployeeCode,BandCode,Amount,PYear,Period",
+                (connection, request) => InsertTransaction(connection, new TransactionsModel
+                {
+                    EmployeeCode = request.EmployeeCode,
+                    BandCode = request.BandCode,
+                    Amount = request.Amount,
+                    PYear = request.PYear,
+                    Period = request.Period,
+                    WebLinkSerial = request.MasterRequestCode,
+                    AddBy = addBy,
+                    MDT = request.MDT
+                }, isWebTransaction));
+        }
+
+        /// <summary>
+        /// The steps the master-request routines share, as SaveRenewContractRequest does them: the
+        /// approved, unsynced, uncancelled master requests of one kind with their detail rows; per
+        /// master request one payroll scope in which save writes each detail row; a commit when
+        /// rows changed, else the request stays unsynced; then the master request is marked
+        /// synced. Only Approval is handled.
+        /// </summary>
+        private void SaveMasterRequests<T>(string connectionString, string payrollConnectionString, byte mainType, long requestId,
+            RequestTypeIds requestType, string detailTable, string detailColumns, Func<IDbConnection, T, int> save) where T : MasterRequestModel
+        {
+            if (mainType != (int)MainTypes.Approval) return;
+
+            var selectQuery = new StringBuilder();
+            selectQuery.AppendLine($" SELECT {detailTable}.MasterRequestCode,{detailColumns} ");
+            selectQuery.AppendLine($" FROM dbo.WF_MasterRequests  ");
+            selectQuery.AppendLine($"  inner join {detailTable} on {detailTable}.MasterRequestCode=WF_MasterRequests.MasterRequestCode  ");
+            selectQuery.AppendLine($"  where  DepartmentApproval=1  and MainType=0 and WF_MasterRequests.IsSynced=0 and  (Canceled is null or Canceled=0)");
+            selectQuery.AppendLine($"  and CancelRequestNumber is null and WF_MasterRequests.RequestTypeCode=@RequestTypeCode ");
+
+            if (requestId > 0)
+            {
+                selectQuery.AppendLine($" and WF_MasterRequests.MasterRequestCode=@MasterRequestCode ");
+            }
+
+            var requests = DapperDataLayer.Query<T>(connectionString, selectQuery.ToString(),
+                new { RequestTypeCode = (int)requestType, MasterRequestCode = requestId }).ToList();
+
+            foreach (var masterRequest in requests.GroupBy(r => r.MasterRequestCode))
+            {
+                var results = 0;
+                using (var scope = new TransactionScope(TransactionScopeOption.Required))
+                {
+                    using (IDbConnection connection = new SqlConnection(payrollConnectionString))
+                    {
+                        foreach (var request in masterRequest)
+                        {
+                            request.MDT = DateTime.Now;
+                            results += save(connection, request);
+                        }
+                    }
+                    if (results != 0)
+                    {
+                        scope.Complete();
+                    }
+                    else
+                    {
+                        continue;
+                    }
+                }
+                UpdateMasterRequestIsSync(connectionString, masterRequest.Key);
+            }
+        }
+
+        /// <summary>
+        /// Marks the master request synced, on the workflow connection.
+        /// </summary>
+        private static void UpdateMasterRequestIsSync(string connectionString, long masterRequestCode)
+        {
+            DapperDataLayer.Execute(connectionString, "update WF_MasterRequests set IsSynced =1 where MasterRequestCode=@MasterRequestCode",
+                new { MasterRequestCode = masterRequestCode });
         }
     }
 }

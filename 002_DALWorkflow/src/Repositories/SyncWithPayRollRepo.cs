@@ -3,7 +3,6 @@ using DAL.Workflow.ApplicationContext;
 using DAL.Workflow.Enums;
 using DAL.Workflow.IRepositories;
 using DAL.Workflow.Models;
-using SharedKernel.Global.Model;
 using DALTATO.Dapper;
 using System;
 using System.Collections.Generic;
@@ -220,6 +219,192 @@ namespace DAL.Workflow.Repositories
             }
 
 
+        }
+
+        /// <summary>
+        /// Only Approval is handled. With ConfigParameter WFOvertimeTable = "1" the requests live in
+        /// WF_OverTimeRequest and go to payroll the same way as the Symphony ones.
+        /// </summary>
+        public void SyncOverTimeRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, byte mainType, long overTimeRequestId)
+        {
+            if (mainType != (int)MainTypes.Approval) return;
+
+            SyncOverTimeSymphonyRequestWithPayRoll(branchConnectionString, payrollConnectionString, overTimeRequestId, "WF_OverTimeRequest");
+        }
+
+        /// <summary>
+        /// Sets the HR approval on the payroll overtime row (Serial = OverTimeRequestId). Only
+        /// Approval is handled.
+        /// </summary>
+        public void SyncOverTimeFinalRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, byte mainType, long overTimeRequestId)
+        {
+            if (mainType != (int)MainTypes.Approval) return;
+
+            SyncFinalRequestWithPayRoll(branchConnectionString, payrollConnectionString, overTimeRequestId, "WF_OverTimeRequest", "OverTimeRequestId", "OverTimeRequests", "Serial");
+        }
+
+        public void SyncFingerPrintRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long fingerPrintRequestId)
+        {
+            SyncOwnTableRequestWithPayRoll<FingerPrintRequestModel>(branchConnectionString, payrollConnectionString, fingerPrintRequestId,
+                "WF_FingerPrintRequest", "FingerPrintRequestId", "EmployeeId as EmployeeCode, FingerPrintDate, TimeIn, TimeOut, Reason",
+                "FingerPrintRequests", "Serial, EmployeeCode, FingerPrintDate, TimeIn, TimeOut, Reason, WebLinkSerial, MDT",
+                "VALUES (@Serial, @EmployeeCode, @FingerPrintDate, @TimeInText, @TimeOutText, @Reason, @WebLinkSerial, @MDT)");
+        }
+
+        /// <summary>
+        /// The payroll row arrives approved by the department and waits for the HR approval that
+        /// SyncCompensationFinalRequestWithPayRoll sets.
+        /// </summary>
+        public void SyncCompensationRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long compensationRequestForADayOfRestId)
+        {
+            SyncOwnTableRequestWithPayRoll<CompensationRequestModel>(branchConnectionString, payrollConnectionString, compensationRequestForADayOfRestId,
+                "WF_CompensationRequestForADayOfRest", "CompensationRequestForADayOfRestId", "EmployeeId as EmployeeCode, DayOfRestDate, CompensationDate, Reason",
+                "CompensationRequests", "Serial, EmployeeCode, DayOfRestDate, CompensationDate, Reason, Approved1, Approved2, WebLinkSerial, MDT",
+                "VALUES (@Serial, @EmployeeCode, @DayOfRestDate, @CompensationDate, @Reason, 1, 0, @WebLinkSerial, @MDT)");
+        }
+
+        public void SyncCompensationFinalRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long compensationRequestForADayOfRestId)
+        {
+            SyncFinalRequestWithPayRoll(branchConnectionString, payrollConnectionString, compensationRequestForADayOfRestId,
+                "WF_CompensationRequestForADayOfRest", "CompensationRequestForADayOfRestId", "CompensationRequests", "WebLinkSerial");
+        }
+
+        public void SyncLoanRequestWithPayRoll(string connectionString, string payrollConnectionString, long loanRequestId)
+        {
+            SyncOwnTableRequestWithPayRoll<LoanRequestModel>(connectionString, payrollConnectionString, loanRequestId,
+                "WF_LoanRequest", "LoanRequestId", "EmployeeId as EmployeeCode, Amount, InstallmentsCount, PYear, Period, Reason",
+                "Loans", "Serial, EmployeeCode, Amount, InstallmentsCount, PYear, Period, Reason, WebLinkSerial, MDT");
+        }
+
+        public void SyncPenaltyRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long penaltyRequestId)
+        {
+            SyncOwnTableRequestWithPayRoll<PenaltyRequestModel>(branchConnectionString, payrollConnectionString, penaltyRequestId,
+                "WF_PenaltyRequest", "PenaltyRequestId", "EmployeeId as EmployeeCode, PenaltyCode, PenaltyDate, DaysCount, Amount, Reason",
+                "Penalties", "Serial, EmployeeCode, PenaltyCode, PenaltyDate, DaysCount, Amount, Reason, WebLinkSerial, MDT");
+        }
+
+        /// <summary>
+        /// The promotion row keeps the employee's old position and level, read from payroll
+        /// Employees before the employee is updated to the new ones in the same transaction.
+        /// </summary>
+        public void SyncPromotionRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long promotionRequestId)
+        {
+            SyncOwnTableRequestWithPayRoll<PromotionRequestModel>(branchConnectionString, payrollConnectionString, promotionRequestId,
+                "WF_PromotionRequest", "PromotionRequestId", "EmployeeId as EmployeeCode, PositionCode as PositionCodeNew, LevelCode as LevelCodeNew, PromotionDate",
+                "Promotions", "Serial, EmployeeCode, PositionCodeOld, LevelCodeOld, PositionCodeNew, LevelCodeNew, PromotionDate, WebLinkSerial, MDT",
+                " SELECT @Serial, EmployeeCode, PositionCode, LevelCode, @PositionCodeNew, @LevelCodeNew, @PromotionDate, @WebLinkSerial, @MDT FROM dbo.Employees where EmployeeCode=@EmployeeCode ",
+                (connection, request) => connection.Execute("UPDATE dbo.Employees SET PositionCode=@PositionCodeNew, LevelCode=@LevelCodeNew, MDT=@MDT WHERE EmployeeCode=@EmployeeCode", request));
+        }
+
+        public void SyncAirTicketRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long airTicketRequestCode)
+        {
+            SyncOwnTableRequestWithPayRoll<AirTicketRequestModel>(branchConnectionString, payrollConnectionString, airTicketRequestCode,
+                "WF_AirTicketRequest", "AirTicketRequestCode", "EmployeeCode, TravelDate, ReturnDate, AdultCount, ChildCount, InfantCount",
+                "AirTicketRequests", "Serial, EmployeeCode, TravelDate, ReturnDate, AdultCount, ChildCount, InfantCount, WebLinkSerial, MDT");
+        }
+
+        /// <summary>
+        /// The steps the own-table requests share, as SyncPermissionRequestWithPayRoll does them:
+        /// each approved, unsynced branch row (selected under the payroll names, its key as
+        /// WebLinkSerial) is inserted into the payroll table once, with the next Serial, in its
+        /// own scope. When payroll already holds the row nothing is inserted and the branch row is
+        /// still marked synced; an insert that changes nothing rolls back and leaves it unsynced.
+        /// payrollValues replaces the VALUES list built from payrollColumns; afterInsert runs in
+        /// the same scope.
+        /// </summary>
+        private void SyncOwnTableRequestWithPayRoll<T>(string branchConnectionString, string payrollConnectionString, long requestId,
+            string branchTable, string keyColumn, string branchColumns, string payrollTable, string payrollColumns,
+            string payrollValues = null, Func<IDbConnection, T, int> afterInsert = null) where T : PayrollRequestModel
+        {
+            var select = $" SELECT {keyColumn} as WebLinkSerial, {branchColumns} FROM dbo.{branchTable} where DepartmentApproval=1 and IsSynced=0 ";
+            if (requestId > 0)
+            {
+                select += $" and {keyColumn}=@RequestId ";
+            }
+
+            var requests = DapperDataLayer.Query<T>(branchConnectionString, select, new { RequestId = requestId }).ToList();
+
+            foreach (var request in requests)
+            {
+                int result = 0;
+                int existingCount = 0;
+                using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Required))
+                {
+                    using (IDbConnection connection = new SqlConnection(payrollConnectionString))
+                    {
+                        existingCount = connection.Query<int>($"SELECT Serial from dbo.{payrollTable} where WebLinkSerial=@WebLinkSerial ", request).Count();
+
+                        if (existingCount == 0)
+                        {
+                            request.Serial = NextSerial(connection, payrollTable);
+                            request.MDT = DateTime.Now;
+                            result = InsertRow(connection, payrollTable, payrollColumns, request, payrollValues);
+                            if (result > 0 && afterInsert != null)
+                            {
+                                result += afterInsert(connection, request);
+                            }
+                        }
+                    }
+
+                    if (result == 0 && existingCount == 0)
+                    {
+                        continue;
+                    }
+
+                    scope.Complete();
+                }
+
+                DapperDataLayer.Execute(branchConnectionString, $"update {branchTable} set IsSynced =1 where {keyColumn}=@WebLinkSerial", request);
+            }
+        }
+
+        /// <summary>
+        /// Sets Approved2 with the HR approval's date and comment on the payroll row of each
+        /// HR-approved branch request; commits when a row changed.
+        /// </summary>
+        private void SyncFinalRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long requestId,
+            string branchTable, string keyColumn, string payrollTable, string payrollKeyColumn)
+        {
+            var select = $" SELECT {keyColumn} as WebLinkSerial, HRApprovalDate as Approved2Date, HRApprovalComment as Approved2Comment FROM dbo.{branchTable} where HRApproval=1 ";
+            if (requestId > 0)
+            {
+                select += $" and {keyColumn}=@RequestId ";
+            }
+
+            foreach (var request in DapperDataLayer.Query<FinalApprovalModel>(branchConnectionString, select, new { RequestId = requestId }).ToList())
+            {
+                using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Required))
+                {
+                    int result;
+                    using (IDbConnection connection = new SqlConnection(payrollConnectionString))
+                    {
+                        result = connection.Execute($" update dbo.{payrollTable} set Approved2=1, Approved2Date=@Approved2Date, Approved2Comment=@Approved2Comment where {payrollKeyColumn}=@WebLinkSerial ", request);
+                    }
+
+                    if (result > 0)
+                    {
+                        scope.Complete();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The next Serial of a payroll table: one past the current maximum, 1 on an empty table.
+        /// </summary>
+        private static int NextSerial(IDbConnection connection, string payrollTable)
+        {
+            return connection.Query<int>($"SELECT  isnull(Max(Serial),0) from dbo.{payrollTable} ").FirstOrDefault() + 1;
+        }
+
+        /// <summary>
+        /// Inserts one row into a payroll table, its values the @ parameters of the columns unless
+        /// values is given.
+        /// </summary>
+        private static int InsertRow(IDbConnection connection, string payrollTable, string columns, object row, string values = null)
+        {
+            values = values ?? "VALUES (@" + columns.Replace(", ", ", @") + ")";
+            return connection.Execute($"INSERT INTO dbo.{payrollTable} ({columns}) {values}", row);
         }
 
         public void SyncVacationRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, byte mainType, long unitNumber)
@@ -444,6 +629,35 @@ namespace DAL.Workflow.Repositories
         }
 
 
+
+        /// <summary>
+        /// Adds the mission amount as a payroll transaction of the vacation request, on its own
+        /// connection, so it joins the ambient TransactionScope.
+        /// </summary>
+        private void AddMissionAmountToTransaction(VacationRequestModel vacationRequest, string payrollConnectionString, TransactionsModel trans, bool isWebTransaction)
+        {
+            trans.EmployeeCode = vacationRequest.EmployeeCode;
+            trans.PYear = vacationRequest.PYear;
+            trans.Period = vacationRequest.Period;
+            trans.WebLinkSerial = vacationRequest.WebLinkSerial;
+            trans.AddBy = "Web VacationRequest";
+            trans.MDT = DateTime.Now;
+
+            using (IDbConnection connection = new SqlConnection(payrollConnectionString))
+            {
+                InsertTransaction(connection, trans, isWebTransaction);
+            }
+        }
+
+        /// <summary>
+        /// Inserts one payroll transaction row into WebTransactions, or Transactions when
+        /// isWebTransaction is false.
+        /// </summary>
+        private static int InsertTransaction(IDbConnection connection, TransactionsModel trans, bool isWebTransaction)
+        {
+            var table = isWebTransaction ? "WebTransactions" : "Transactions";
+            return InsertRow(connection, table, "EmployeeCode, BandCode, Amount, PYear, Period, WebLinkSerial, AddBy, MDT", trans);
+        }
 
         /// <summary>
         /// Opens its own connection, so it joins an ambient TransactionScope when one is active.

@@ -1,0 +1,5 @@
+namespace DAL.Workflow.Models
+{
+    public class RequestSearchModel { }
+    public class SearchEmpTrackDto { }
+}
