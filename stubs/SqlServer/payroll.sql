@@ -41,9 +41,7 @@ create table Closing (
 create table WebTransactions (
     EmployeeCode int, BandCode int, Amount numeric(18,3), PYear int, Period smallint, WebLinkSerial bigint,
     AddBy varchar, MDT timestamp);
-create table Transactions (
-    EmployeeCode int, BandCode int, Amount numeric(18,3), PYear int, Period smallint, WebLinkSerial bigint,
-    AddBy varchar, MDT timestamp);
+create table Transactions (like WebTransactions including all);
 create table WF_NewHireRequest (
     NewHireRequestCode bigint, TrackCode int, DepartmentApproval smallint, CancelRequestNumber bigint, CreatedBy int,
     CreationDate timestamp, CreationDateHijri varchar, Closed boolean, MainType smallint, ModifiedBy int,

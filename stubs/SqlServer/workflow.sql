@@ -96,15 +96,7 @@ create table WF_OverTimeSymphonyRequest (
     MainType smallint, TimeFrom time, TimeTo time, OvertimeTypeCode int, MinutesCountAfterFactor int,
     Cost numeric(18,3), HoursCountAfterFactor numeric(18,3), SectionCode varchar, SectionCodeRequest varchar,
     IsSynced smallint default 0);
-create table WF_OverTimeRequest (
-    OverTimeRequestId bigint, EmployeeId int, RecordAddBy int, RecordAddDate timestamp, DepartmentApproval smallint,
-    HRApproval smallint, HRApprovalUserId int, HRApprovalDate timestamp, HRApprovalComment varchar,
-    RequesStatus smallint, CancelRequestNumber bigint, AddDateHijri varchar, HRApprovalDateHijri varchar,
-    TrackCode int, RequestReason varchar, RequestDate timestamp, MinutesCount int, RecordLastChangeBy int,
-    RecordChangeDate timestamp, Closed smallint, RequestDateHijri varchar, PYear int, Period smallint,
-    MainType smallint, TimeFrom time, TimeTo time, OvertimeTypeCode int, MinutesCountAfterFactor int,
-    Cost numeric(18,3), HoursCountAfterFactor numeric(18,3), SectionCode varchar, SectionCodeRequest varchar,
-    IsSynced smallint default 0);
+create table WF_OverTimeRequest (like WF_OverTimeSymphonyRequest including all);
 create table WF_CompensationRequestForADayOfRest (
     CompensationRequestForADayOfRestId bigint, EmployeeId int, DayOfRestDate timestamp, CompensationDate timestamp,
     Reason varchar, HRApproval smallint, HRApprovalDate timestamp, HRApprovalComment varchar,
@@ -142,12 +134,9 @@ create table WF_BackToWorkRequest (
     MasterRequestCode bigint, EmployeeCode int, VacationRequestId bigint, BackToWorkDate timestamp);
 create table WF_SocialCareRequest (
     MasterRequestCode bigint, EmployeeCode int, BandCode int, Amount numeric(18,3), PYear int, Period smallint);
-create table WF_MonthlyEffectsRequest (
-    MasterRequestCode bigint, EmployeeCode int, BandCode int, Amount numeric(18,3), PYear int, Period smallint);
-create table WF_BonusRequest (
-    MasterRequestCode bigint, EmployeeCode int, BandCode int, Amount numeric(18,3), PYear int, Period smallint);
-create table WF_BonusRequestAppraisal (
-    MasterRequestCode bigint, EmployeeCode int, BandCode int, Amount numeric(18,3), PYear int, Period smallint);
+create table WF_MonthlyEffectsRequest (like WF_SocialCareRequest including all);
+create table WF_BonusRequest (like WF_SocialCareRequest including all);
+create table WF_BonusRequestAppraisal (like WF_SocialCareRequest including all);
 create table WF_AssignmentRequest (
     MasterRequestCode bigint, EmployeeCode int, PositionCode varchar, SectionCode varchar, FromDate timestamp,
     ToDate timestamp);

@@ -21,9 +21,11 @@ namespace Sync.Tests
         public void ScriptPrintsBothMigrationsInDateOrder()
         {
             var output = new StringWriter();
+            var standardOutput = Console.Out;
             Console.SetOut(output);
 
             Assert.Equal(0, Example.Program.Main(new[] { "script" }));
+            Console.SetOut(standardOutput);
 
             var script = output.ToString();
             var dropAccountCode = script.IndexOf("ALTER TABLE [Divisions] DROP COLUMN [AccountCode]");
