@@ -54,7 +54,7 @@ namespace System.Data.SqlClient
         }
 
         /// <summary>[name] to name, Delete table where to Delete from table where, convert(int, x) to cast(x as int).</summary>
-        public static string Rewrite(string sql)
+        private static string Rewrite(string sql)
         {
             sql = Regex.Replace(sql, @"\[(\w+)\]", "$1");
             sql = Regex.Replace(sql, @"\bdelete\s+(?!from\b)([\w.]+)\s+where\b", "Delete from $1 where", RegexOptions.IgnoreCase);

@@ -360,7 +360,7 @@ namespace DAL.Workflow.Repositories
 
         /// <summary>
         /// Sets Approved2 with the HR approval's date and comment on the payroll row of each
-        /// HR-approved branch request; commits when a row changed.
+        /// HR-approved branch request.
         /// </summary>
         private void SyncFinalRequestWithPayRoll(string branchConnectionString, string payrollConnectionString, long requestId,
             string branchTable, string keyColumn, string payrollTable, string payrollKeyColumn)
@@ -373,19 +373,7 @@ namespace DAL.Workflow.Repositories
 
             foreach (var request in DapperDataLayer.Query<FinalApprovalModel>(branchConnectionString, select, new { RequestId = requestId }).ToList())
             {
-                using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Required))
-                {
-                    int result;
-                    using (IDbConnection connection = new SqlConnection(payrollConnectionString))
-                    {
-                        result = connection.Execute($" update dbo.{payrollTable} set Approved2=1, Approved2Date=@Approved2Date, Approved2Comment=@Approved2Comment where {payrollKeyColumn}=@WebLinkSerial ", request);
-                    }
-
-                    if (result > 0)
-                    {
-                        scope.Complete();
-                    }
-                }
+                DapperDataLayer.Execute(payrollConnectionString, $" update dbo.{payrollTable} set Approved2=1, Approved2Date=@Approved2Date, Approved2Comment=@Approved2Comment where {payrollKeyColumn}=@WebLinkSerial ", request);
             }
         }
 
