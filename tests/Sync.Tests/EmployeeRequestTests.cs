@@ -52,18 +52,19 @@ namespace Sync.Tests
         }
 
         [Fact]
-        public void NewJobAddsThePositionWithTheNextCodeAndItsBudget()
+        public void NewJobAddsThePositionWithTheNextCodeAndItsBudgetOrBudgetsTheExistingPosition()
         {
             Payroll("insert into Positions (PositionCode, Name) values ('57', 'Clerk')");
             Master(6, RequestTypeIds.NewJobRequest);
             Master(7, RequestTypeIds.NewJobRequest, departmentApproval: 0);
-            Workflow("insert into WF_NewJobRequest (MasterRequestCode, LevelCode, Name, SectionCode, EmployeeGradeCode) values (6, 3, 'Engineer', 'S1', 4), (7, 3, 'Pilot', 'S1', 4)");
+            Master(8, RequestTypeIds.NewJobRequest);
+            Workflow("insert into WF_NewJobRequest (MasterRequestCode, LevelCode, Name, SectionCode, EmployeeGradeCode) values (6, 3, 'Engineer', 'S1', 4), (7, 3, 'Pilot', 'S1', 4), (8, 3, 'Clerk', 'S2', 4)");
 
             Sync(RequestTypeIds.NewJobRequest);
 
             Assert.Equal(new[] { "57|Clerk", "58|Engineer|3|4" }, PayrollRows("PositionCode, Name, LevelCode, GradeCode", "Positions order by PositionCode"));
-            Assert.Equal(new[] { "58|S1" }, PayrollRows("PositionCode, SectionCode", "Budget"));
-            Assert.Equal(new[] { "6|1", "7|0" }, WorkflowRows("MasterRequestCode, IsSynced", "WF_MasterRequests order by MasterRequestCode"));
+            Assert.Equal(new[] { "57|S2", "58|S1" }, PayrollRows("PositionCode, SectionCode", "Budget order by PositionCode"));
+            Assert.Equal(new[] { "6|1", "7|0", "8|1" }, WorkflowRows("MasterRequestCode, IsSynced", "WF_MasterRequests order by MasterRequestCode"));
         }
 
         [Fact]

@@ -64,6 +64,18 @@ namespace Sync.Tests
             Assert.Equal(new[] { "1" }, WorkflowRows("IsSynced", "WF_VacationRequest"));
         }
 
+        [Fact]
+        public void VacationWithoutSignaturesLandsWithoutTheFirstApprover()
+        {
+            Workflow("insert into SecurityUser values (1, 'ali', 'Ali', 'A')");
+            Workflow("insert into WF_VacationRequest (VacationRequestId, EmployeeId, AddBy, DepartmentApproval, MainType, UnitNumber, ShowVacationTime) values (5, 100, 1, 1, 0, 5, false)");
+
+            Sync(RequestTypeIds.VacationRequest);
+
+            Assert.Equal(new[] { "1|100|5" }, PayrollRows("Serial, EmployeeCode, Approved1UserFullName, WebLinkSerial", "VacationRequest"));
+            Assert.Equal(new[] { "1" }, WorkflowRows("IsSynced", "WF_VacationRequest"));
+        }
+
         [Theory]
         [InlineData("true", "WebTransactions")]
         [InlineData("false", "Transactions")]

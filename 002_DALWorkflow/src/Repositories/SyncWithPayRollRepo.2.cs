@@ -203,6 +203,7 @@ namespace DAL.Workflow.Repositories
             {
 
                 int result = 0;
+                int existingCount = 0;
 
                 resignationRequest.CreatedByUserName = DapperDataLayer.Query<string>(connectionString, $@"SELECT  UserName from dbo.SecurityUser where SecurityUserCode={resignationRequest.CreatedBy}").FirstOrDefault();
 
@@ -235,9 +236,10 @@ namespace DAL.Workflow.Repositories
 
 
                         // A resignation is treated as already copied when payroll holds one for
-                        // the same employee and resignation date; then nothing is written, result
-                        // stays 0 and the request is not marked synced.
-                        if (payrollDB.Query<int>(@"SELECT  EmployeeCode from dbo.WF_ResignationRequest where EmployeeCode=@EmployeeCode and ResignationDate=@ResignationDate ", new { EmployeeCode = resignationRequest.EmployeeCode, ResignationDate = resignationRequest.ResignationDate }).Count() == 0)
+                        // the same employee and resignation date; then nothing is written and the
+                        // request is only marked synced.
+                        existingCount = payrollDB.Query<int>(@"SELECT  EmployeeCode from dbo.WF_ResignationRequest where EmployeeCode=@EmployeeCode and ResignationDate=@ResignationDate ", new { EmployeeCode = resignationRequest.EmployeeCode, ResignationDate = resignationRequest.ResignationDate }).Count();
+                        if (existingCount == 0)
                         {
                             // Backticks replace single quotes in the comment before it is stored;
                             // the insert itself is parameterised.
@@ -275,10 +277,9 @@ namespace DAL.Workflow.Repositories
                     }
 
                     // The continue leaves the scope undisposed-complete, so the transaction rolls
-                    // back and IsSynced stays 0; the request is retried next run. This happens
-                    // when a matching row already exists in payroll, since nothing was written and
-                    // result stayed 0.
-                    if (result == 0)
+                    // back and IsSynced stays 0; the request is retried next run. A matching row
+                    // already in payroll falls through and the request is marked synced.
+                    if (result == 0 && existingCount == 0)
                     {
                         continue;
                     }
@@ -391,14 +392,16 @@ namespace DAL.Workflow.Repositories
             foreach (var overTimeRequest in overTimeRequestList)
             {
                 int result = 0;
+                int existingCount = 0;
                 using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Required))
                 {
                     using (IDbConnection payrollDB = new SqlConnection(payrollConnectionString))
                     {
 
                         // Serial equals the branch OverTimeRequestId, so an existing payroll row
-                        // with that serial means the request is skipped and left unsynced.
-                        if (payrollDB.Query<int>(@"SELECT  Serial from dbo.OverTimeRequests where Serial=@serial  ", new { serial = overTimeRequest.Serial }).Count() == 0)
+                        // with that serial means the request is not inserted again, only marked synced.
+                        existingCount = payrollDB.Query<int>(@"SELECT  Serial from dbo.OverTimeRequests where Serial=@serial  ", new { serial = overTimeRequest.Serial }).Count();
+                        if (existingCount == 0)
                         {
 
                             result = SaveOverTimeSymphonyRequest(overTimeRequest, payrollDB);
@@ -408,7 +411,7 @@ namespace DAL.Workflow.Repositories
 
                     // Skipping Complete rolls the scope back; the request keeps IsSynced=0 and is
                     // picked up again by the next run.
-                    if (result == 0)
+                    if (result == 0 && existingCount == 0)
                     {
                         continue;
                     }

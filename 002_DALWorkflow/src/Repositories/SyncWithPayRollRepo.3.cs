@@ -321,8 +321,9 @@ namespace DAL.Workflow.Repositories
                     using (IDbConnection connection = new SqlConnection(payrollConnectionString))
                     {
                         // A position is matched by Name only. If one already exists, no position
-                        // row is inserted and request.PositionCode keeps its queried value.
-                        if (connection.Query<int>(" SELECT PositionCode from dbo.Positions where [Name]=@Name ", new { Name = request.Name }).Count() == 0)
+                        // row is inserted and request.PositionCode takes the existing code.
+                        request.PositionCode = connection.Query<string>(" SELECT PositionCode from dbo.Positions where [Name]=@Name ", new { Name = request.Name }).FirstOrDefault();
+                        if (request.PositionCode == null)
                         {
                             // The new code is the largest numeric PositionCode plus one, stored as
                             // text. For example, a maximum of 57 gives "58". The codes must be

@@ -460,7 +460,7 @@ namespace DAL.Workflow.Repositories
 
                     var signList = DapperDataLayer.Query<VacationsRequestsSignatureModel>(branchConnectionString, sql.ToString(), null).ToList();
                     // The signer with the highest SignerNumber is taken. If no signature rows
-                    // exist, this is null and reading it below throws.
+                    // exist, this is null and the first approval's signer fields stay empty.
                     var firstSigner = signList.OrderByDescending(x => x.SignerNumber).FirstOrDefault();
 
                     double maxSerial =
@@ -473,9 +473,9 @@ namespace DAL.Workflow.Repositories
 
                     vacationRequest.Serial = maxSerial;
                     vacationRequest.MDT = DateTime.Now;
-                    vacationRequest.Approved1UserFullName = firstSigner.UserFullName;
-                    vacationRequest.Approved1Comment = firstSigner.SignComment;
-                    vacationRequest.Approved1Date = firstSigner.SignDate;
+                    vacationRequest.Approved1UserFullName = firstSigner?.UserFullName;
+                    vacationRequest.Approved1Comment = firstSigner?.SignComment;
+                    vacationRequest.Approved1Date = firstSigner?.SignDate;
 
                     if (vacationRequest.MainType == 0)
                     {
