@@ -10,7 +10,13 @@ if ! command -v pg_ctlcluster >/dev/null || [ -z "$(ls /usr/lib/postgresql 2>/de
 fi
 version=$(ls /usr/lib/postgresql | sort -n | tail -1)
 pg_lsclusters -h | grep -q "^$version main" || $sudo pg_createcluster "$version" main >/dev/null
-pg_lsclusters -h | grep -q "^$version main .* online" || $sudo pg_ctlcluster "$version" main start
+if ! pg_lsclusters -h | grep -q "^$version main .* online"; then
+  # a socket lock left by a server that no longer runs (a restored machine) blocks the start
+  for lock in /var/run/postgresql/.s.PGSQL.*.lock; do
+    [ -e "$lock" ] && [ "$(ps -p "$(head -1 "$lock")" -o comm= 2>/dev/null)" != postgres ] && $sudo rm -f "$lock" "${lock%.lock}"
+  done
+  $sudo pg_ctlcluster "$version" main start
+fi
 
 as_postgres="runuser -u postgres --"; [ -z "$sudo" ] || as_postgres="sudo -u postgres"
 psql_as() { $as_postgres psql -v ON_ERROR_STOP=1 -q "$@"; }
