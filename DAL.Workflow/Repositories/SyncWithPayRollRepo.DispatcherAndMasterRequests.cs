@@ -180,9 +180,9 @@ namespace DAL.Workflow.Repositories
                             // Only the exact value "1" selects the workflow overtime path. A
                             // missing row, a null or any other value falls through to the Symphony
                             // path.
-                            var query2 = " Select ConfigValue from ConfigParameter where configkey='" + Convert.ToString(ConfigParametersKeys.WFOvertimeTable) + "'";
-                            var IsWFOverTime = DapperDataLayer.Query<string>(connectionString, query2.ToString(), null).FirstOrDefault();
-                            if (IsWFOverTime == "1")
+                            var overTimeTableQuery = " Select ConfigValue from ConfigParameter where configkey='" + Convert.ToString(ConfigParametersKeys.WFOvertimeTable) + "'";
+                            var isWFOverTime = DapperDataLayer.Query<string>(connectionString, overTimeTableQuery.ToString(), null).FirstOrDefault();
+                            if (isWFOverTime == "1")
                             {
                                 SyncOverTimeRequestWithPayRoll(connectionString, payrollConnectionString, mainType, requestId);
                             }
@@ -311,9 +311,8 @@ namespace DAL.Workflow.Repositories
 
             foreach (var request in requests)
             {
-                // This counts affected rows and is not a position id. It decides whether the
-                // transaction commits.
-                var positionId = 0;
+                // The affected rows; they decide whether the transaction commits.
+                var results = 0;
                 // Each request has its own scope, so one request's failure does not roll back the
                 // others. The payroll connection is opened inside the scope and enlists in it.
                 using (var scope = new TransactionScope(TransactionScopeOption.Required))
@@ -328,16 +327,16 @@ namespace DAL.Workflow.Repositories
                             // The new code is the largest numeric PositionCode plus one, stored as
                             // text. For example, a maximum of 57 gives "58". The codes must be
                             // convertible to int or this query fails.
-                            var MaxPositionCode = connection.Query<int>($"SELECT  max(convert(int, PositionCode)) from dbo.Positions ").FirstOrDefault();
-                            MaxPositionCode++;
-                            request.PositionCode = MaxPositionCode.ToString();
+                            var maxPositionCode = connection.Query<int>($"SELECT  max(convert(int, PositionCode)) from dbo.Positions ").FirstOrDefault();
+                            maxPositionCode++;
+                            request.PositionCode = maxPositionCode.ToString();
                             request.MDT = DateTime.UtcNow;
                             insertQuery.Clear();
                             insertQuery.AppendLine(@" INSERT INTO dbo.Positions ");
                             insertQuery.AppendLine(@" (PositionCode,Name,Arabic_Name,LevelCode,GradeCode,MDT) ");
                             insertQuery.AppendLine(@" VALUES(@PositionCode,@Name,@Arabic_Name,@LevelCode,@EmployeeGradeCode,@MDT) ");
 
-                            positionId = connection.Execute(insertQuery.ToString(), request);
+                            results = connection.Execute(insertQuery.ToString(), request);
                         }
 
                         // A budget row is added only when a section is given and that
@@ -347,7 +346,7 @@ namespace DAL.Workflow.Repositories
                             if (connection.Query<int>(" SELECT PositionCode from dbo.Budget where [PositionCode]=@PositionCode and SectionCode=@SectionCode  ", new { PositionCode = request.PositionCode, SectionCode = request.SectionCode ?? "0" }).Count() == 0)
                             {
                                 var insertBudgetQuery = @"INSERT INTO dbo.Budget (PositionCode, SectionCode, MDT) VALUES (@PositionCode, @SectionCode, @MDT)";
-                                var parmsBuget = new
+                                var budgetParameters = new
                                 {
                                     PositionCode = request.PositionCode,
                                     SectionCode = request.SectionCode,
@@ -355,14 +354,14 @@ namespace DAL.Workflow.Repositories
                                 };
                                 // Adds the budget row count, so the scope commits if either insert
                                 // touched a row.
-                                positionId += connection.Execute(insertBudgetQuery.ToString(), parmsBuget);
+                                results += connection.Execute(insertBudgetQuery.ToString(), budgetParameters);
                             }
                         }
                     }
                     // Zero means neither a position nor a budget row was written. The scope is
                     // then left without Complete, which rolls back. The request stays unsynced and
                     // is picked up again on the next run.
-                    if (positionId != 0)
+                    if (results != 0)
                     {
                         scope.Complete();
                     }
@@ -404,7 +403,7 @@ namespace DAL.Workflow.Repositories
             if (requests.Count == 0) return;
             // The builders are reused across requests and cleared before each use.
             var insert = new StringBuilder();
-            var insert1 = new StringBuilder();
+            var updateEmployee = new StringBuilder();
             foreach (var request in requests)
             {
                 var results = 0;
@@ -446,23 +445,23 @@ namespace DAL.Workflow.Repositories
                         // The delete count is added, so zero reasons deleted still leaves results
                         // positive when the insert succeeded.
                         results += connection.Execute(" Delete EmployeeResignationReasons where EmployeeCode=@EmployeeCode ", new { EmployeeCode = request.EmployeeCode });
-                        insert1.Clear();
-                        insert1.AppendLine("UPDATE dbo.Employees");
-                        insert1.AppendLine("SET HiringDate  = @HiringDate ,");
-                        insert1.AppendLine("    ContractCode = @ContractCode,");
-                        insert1.AppendLine("    ContractDate = @ContractDate,");
-                        insert1.AppendLine("    ContractExpireDate  = @ContractExpireDate,");
-                        insert1.AppendLine("    ContractDateHijri = @ContractDateHijri,");
-                        insert1.AppendLine("    ContractExpireDateHijri = @ContractExpireDateHijri,");
+                        updateEmployee.Clear();
+                        updateEmployee.AppendLine("UPDATE dbo.Employees");
+                        updateEmployee.AppendLine("SET HiringDate  = @HiringDate ,");
+                        updateEmployee.AppendLine("    ContractCode = @ContractCode,");
+                        updateEmployee.AppendLine("    ContractDate = @ContractDate,");
+                        updateEmployee.AppendLine("    ContractExpireDate  = @ContractExpireDate,");
+                        updateEmployee.AppendLine("    ContractDateHijri = @ContractDateHijri,");
+                        updateEmployee.AppendLine("    ContractExpireDateHijri = @ContractExpireDateHijri,");
                         // Resignation fields are reset to fixed values, and Active and New are
                         // both set to 1.
-                        insert1.AppendLine("    ResignationCode  = 0 ,");
-                        insert1.AppendLine("    ResignationDate  = '12/12/2112' ,");
-                        insert1.AppendLine("    ResignationComment   = ''  ,");
-                        insert1.AppendLine("    Active    = 1  ,");
-                        insert1.AppendLine("    New     = 1  ,");
-                        insert1.AppendLine("    MDT = @MDT");
-                        insert1.AppendLine("WHERE EmployeeCode = @EmployeeCode");
+                        updateEmployee.AppendLine("    ResignationCode  = 0 ,");
+                        updateEmployee.AppendLine("    ResignationDate  = '12/12/2112' ,");
+                        updateEmployee.AppendLine("    ResignationComment   = ''  ,");
+                        updateEmployee.AppendLine("    Active    = 1  ,");
+                        updateEmployee.AppendLine("    New     = 1  ,");
+                        updateEmployee.AppendLine("    MDT = @MDT");
+                        updateEmployee.AppendLine("WHERE EmployeeCode = @EmployeeCode");
 
                         var employee = new
                         {
@@ -475,7 +474,7 @@ namespace DAL.Workflow.Repositories
                             ContractExpireDateHijri = request.ContractExpiryDateHijri,
                             MDT = rehireModel.MDT
                         };
-                        results += connection.Execute(insert1.ToString(), employee);
+                        results += connection.Execute(updateEmployee.ToString(), employee);
                     }
                     // Zero affected rows rolls the scope back and leaves the request unsynced for
                     // a later run.
@@ -503,7 +502,7 @@ namespace DAL.Workflow.Repositories
             // Convert.ToBoolean on a string: a missing row (null) gives false, and "True" or
             // "False" in any case is accepted. Any other text throws FormatException, which the
             // dispatcher logs.
-            bool IsTransferContractAfterDocumented = Convert.ToBoolean(
+            bool isTransferContractAfterDocumented = Convert.ToBoolean(
                 DapperDataLayer.Query<string>(connectionString,
                 "Select ConfigValue from ConfigParameter " +
                 " where ConfigKey ='WF_TransferContractAfterDocumented'", null).FirstOrDefault());
@@ -521,7 +520,7 @@ namespace DAL.Workflow.Repositories
             }
             // When the flag is on, only documented renewals are synced and they are recorded with
             // DocumentationDone set.
-            if (IsTransferContractAfterDocumented)
+            if (isTransferContractAfterDocumented)
             {
                 selectQuery.AppendLine($" and WF_RenewContractRequests.IsDocumented=1");
             }
@@ -554,7 +553,7 @@ namespace DAL.Workflow.Repositories
                         contractModel.ContractCodeNew = request.ContractCode;
                         contractModel.ContractDateNew = request.ContractFromDate;
                         contractModel.ContractExpireDateNew = request.ContractToDate;
-                        contractModel.DocumentationDone = IsTransferContractAfterDocumented ? true : false;
+                        contractModel.DocumentationDone = isTransferContractAfterDocumented ? true : false;
                         insert.Clear();
                         insert.AppendLine("INSERT INTO dbo.ContractsRenewal");
                         insert.AppendLine("    (Serial, EmployeeCode, ContractCodeOld, ContractDateOld, ContractExpireDateOld,");
@@ -565,15 +564,15 @@ namespace DAL.Workflow.Repositories
                         // Only this insert's count decides the commit. The Employees update below
                         // is not counted.
                         results = connection.Execute(insert.ToString(), contractModel);
-                        var insert1 = new StringBuilder();
-                        insert1.AppendLine("UPDATE dbo.Employees");
-                        insert1.AppendLine("SET ContractCode = @ContractCode,");
-                        insert1.AppendLine("    ContractDate = @ContractDate,");
-                        insert1.AppendLine("    ContractExpireDate = @ContractExpireDate,");
-                        insert1.AppendLine("    ContractDateHijri = @ContractDateHijri,");
-                        insert1.AppendLine("    ContractExpireDateHijri = @ContractExpireDateHijri,");
-                        insert1.AppendLine("    MDT = @MDT");
-                        insert1.AppendLine("WHERE EmployeeCode = @EmployeeCode");
+                        var updateEmployee = new StringBuilder();
+                        updateEmployee.AppendLine("UPDATE dbo.Employees");
+                        updateEmployee.AppendLine("SET ContractCode = @ContractCode,");
+                        updateEmployee.AppendLine("    ContractDate = @ContractDate,");
+                        updateEmployee.AppendLine("    ContractExpireDate = @ContractExpireDate,");
+                        updateEmployee.AppendLine("    ContractDateHijri = @ContractDateHijri,");
+                        updateEmployee.AppendLine("    ContractExpireDateHijri = @ContractExpireDateHijri,");
+                        updateEmployee.AppendLine("    MDT = @MDT");
+                        updateEmployee.AppendLine("WHERE EmployeeCode = @EmployeeCode");
 
                         var employee = new
                         {
@@ -586,7 +585,7 @@ namespace DAL.Workflow.Repositories
                             MDT = request.MDT,
                         };
                         
-                        connection.Execute(insert1.ToString(), employee);
+                        connection.Execute(updateEmployee.ToString(), employee);
                     }
                     // Without Complete the scope rolls back both the history row and the employee
                     // update, and the request stays unsynced.

@@ -92,7 +92,7 @@ namespace DAL.Workflow.Repositories
 
 
 
-            foreach (var vacationRequest in timePermissions)
+            foreach (var timePermission in timePermissions)
             {
                 int result = 0;
                 int mySerialCount = 0;
@@ -105,7 +105,7 @@ namespace DAL.Workflow.Repositories
                         // Rows already carrying this WebLinkSerial mean the request was copied
                         // before. Only the count is used, as a guard against inserting it twice.
                         mySerialCount = connection.Query<int>("SELECT  MySerial from dbo.TimePermissions where WebLinkSerial=@WebLinkSerial ",
-                                                new { WebLinkSerial = vacationRequest.WebLinkSerial }).Count();
+                                                new { WebLinkSerial = timePermission.WebLinkSerial }).Count();
 
                         if (mySerialCount == 0)
                         {
@@ -115,9 +115,9 @@ namespace DAL.Workflow.Repositories
                                // row arrives already approved.
                                if (!permissionNeedApprove)
                                     {
-                                        vacationRequest.Approved2 = 1;
-                                        vacationRequest.Approved2Comment = "Permission dont need to approve";
-                                        vacationRequest.Approved2Date = DateTime.UtcNow.Date;
+                                        timePermission.Approved2 = 1;
+                                        timePermission.Approved2Comment = "Permission dont need to approve";
+                                        timePermission.Approved2Date = DateTime.UtcNow.Date;
                                     }
 
                             // The next serial is one past the current maximum, so an empty table
@@ -126,8 +126,8 @@ namespace DAL.Workflow.Repositories
                             var maxSerial = connection.Query<int>(
                                 "SELECT  isnull(Max(MySerial),0) from dbo.TimePermissions ").FirstOrDefault();
 
-                            vacationRequest.MySerial = maxSerial + 1;
-                            vacationRequest.MDT = DateTime.Now;
+                            timePermission.MySerial = maxSerial + 1;
+                            timePermission.MDT = DateTime.Now;
 
 
 
@@ -142,7 +142,7 @@ namespace DAL.Workflow.Repositories
                             sql.Append("    @AddDate,  @ChangeDate, @MainType, @ComeLateOrOutEarly, @TimePermissionCode, @Closed, @EquivalentDate,  ");
                             sql.Append("     @Approved1,  @Approved1Date, @Approved1Comment, @Approved2,  @Approved2Date, @Approved2Comment, @Status, @CurrentBalance, ");
                             sql.Append("    @NewBalance, @PermissionsDateHijri, @PYear, @Period,@InsteadOfTimeSignCode,@PartCode,@MDT,@WebLinkSerial )  ");
-                            result = connection.Execute(sql.ToString(), vacationRequest);
+                            result = connection.Execute(sql.ToString(), timePermission);
 
 
 
@@ -167,7 +167,7 @@ namespace DAL.Workflow.Repositories
 
                 // This runs after the payroll scope is disposed, so marking the branch row synced
                 // is not part of the payroll transaction.
-                DapperDataLayer.Execute(branchConnectionString, string.Format("update  WF_PermissionRequest set  IsSynced =1 where PermissionRequestId={0}",vacationRequest.WebLinkSerial));
+                DapperDataLayer.Execute(branchConnectionString, string.Format("update  WF_PermissionRequest set  IsSynced =1 where PermissionRequestId={0}",timePermission.WebLinkSerial));
             }
 
 
@@ -461,7 +461,7 @@ namespace DAL.Workflow.Repositories
                     var signList = DapperDataLayer.Query<VacationsRequestsSignatureModel>(branchConnectionString, sql.ToString(), null).ToList();
                     // The signer with the highest SignerNumber is taken. If no signature rows
                     // exist, this is null and the first approval's signer fields stay empty.
-                    var firstSigner = signList.OrderByDescending(x => x.SignerNumber).FirstOrDefault();
+                    var lastSigner = signList.OrderByDescending(x => x.SignerNumber).FirstOrDefault();
 
                     double maxSerial =
                         DapperDataLayer.Query<double>(payrollConnectionString, " SELECT  isnull(Max(Serial),0) from dbo.VacationRequest ")
@@ -473,9 +473,9 @@ namespace DAL.Workflow.Repositories
 
                     vacationRequest.Serial = maxSerial;
                     vacationRequest.MDT = DateTime.Now;
-                    vacationRequest.Approved1UserFullName = firstSigner?.UserFullName;
-                    vacationRequest.Approved1Comment = firstSigner?.SignComment;
-                    vacationRequest.Approved1Date = firstSigner?.SignDate;
+                    vacationRequest.Approved1UserFullName = lastSigner?.UserFullName;
+                    vacationRequest.Approved1Comment = lastSigner?.SignComment;
+                    vacationRequest.Approved1Date = lastSigner?.SignDate;
 
                     if (vacationRequest.MainType == 0)
                     {
@@ -533,7 +533,7 @@ namespace DAL.Workflow.Repositories
                         // synced at the end of the loop.
                         if (result > 0)
                         {
-                            MangeEmployeeTransaction(payrollConnectionString, isWebTransaction, vacationRequest, trans, addMissionTransaction, maxSerial);
+                            ManageEmployeeTransaction(payrollConnectionString, isWebTransaction, vacationRequest, trans, addMissionTransaction, maxSerial);
 
                             scope.Complete();
                         }
@@ -559,7 +559,7 @@ namespace DAL.Workflow.Repositories
         /// on isWebTransaction. It returns before any mission handling. The mission amount is added
         /// only for a normal request whose prior period was found closed.
         /// </summary>
-        private void MangeEmployeeTransaction(string payrollConnectionString , bool isWebTransaction, VacationRequestModel vacationRequest, TransactionsModel trans, bool addMissionTransaction, double maxSerial)
+        private void ManageEmployeeTransaction(string payrollConnectionString , bool isWebTransaction, VacationRequestModel vacationRequest, TransactionsModel trans, bool addMissionTransaction, double maxSerial)
         {
             if (vacationRequest.MainType == 1 &&
                  vacationRequest.CancelRequestNumber > 0)
