@@ -181,7 +181,7 @@ namespace DAL.Workflow.Repositories
                             // missing row, a null or any other value falls through to the Symphony
                             // path.
                             var overTimeTableQuery = " Select ConfigValue from ConfigParameter where configkey='" + Convert.ToString(ConfigParametersKeys.WFOvertimeTable) + "'";
-                            var isWFOverTime = DapperDataLayer.Query<string>(connectionString, overTimeTableQuery.ToString(), null).FirstOrDefault();
+                            var isWFOverTime = DapperDataLayer.Query<string>(connectionString, overTimeTableQuery, null).FirstOrDefault();
                             if (isWFOverTime == "1")
                             {
                                 SyncOverTimeRequestWithPayRoll(connectionString, payrollConnectionString, mainType, requestId);
@@ -252,7 +252,7 @@ namespace DAL.Workflow.Repositories
                 // CreationDate uses local server time.
                 var syncLogException = new SyncLogException()
                 {
-                    Exception = exception.Message.ToString(),
+                    Exception = exception.Message,
                     RequestTypeCode = requestType,
                     RequestId = requestId,
                     CreationDate = DateTime.Now
@@ -354,7 +354,7 @@ namespace DAL.Workflow.Repositories
                                 };
                                 // Adds the budget row count, so the scope commits if either insert
                                 // touched a row.
-                                results += connection.Execute(insertBudgetQuery.ToString(), budgetParameters);
+                                results += connection.Execute(insertBudgetQuery, budgetParameters);
                             }
                         }
                     }
@@ -553,7 +553,7 @@ namespace DAL.Workflow.Repositories
                         contractModel.ContractCodeNew = request.ContractCode;
                         contractModel.ContractDateNew = request.ContractFromDate;
                         contractModel.ContractExpireDateNew = request.ContractToDate;
-                        contractModel.DocumentationDone = isTransferContractAfterDocumented ? true : false;
+                        contractModel.DocumentationDone = isTransferContractAfterDocumented;
                         insert.Clear();
                         insert.AppendLine("INSERT INTO dbo.ContractsRenewal");
                         insert.AppendLine("    (Serial, EmployeeCode, ContractCodeOld, ContractDateOld, ContractExpireDateOld,");

@@ -28,11 +28,11 @@ namespace DAL.Workflow.Repositories
                                   Convert.ToString(ConfigParametersKeys.SyncPermissionNeedApprove) + "'";
             // Convert.ToBoolean returns false for a missing row (a null string) and throws on text
             // other than "true" or "false".
-            var permissionNeedApprove = Convert.ToBoolean(DapperDataLayer.Query<string>(branchConnectionString, sqlText.ToString(), null).FirstOrDefault());
+            var permissionNeedApprove = Convert.ToBoolean(DapperDataLayer.Query<string>(branchConnectionString, sqlText, null).FirstOrDefault());
 
             // MainType 1 marks a cancellation request, which is handled by the cancel path instead
             // of an insert.
-            if (mainType == 1)
+            if (mainType == (int)MainTypes.Negation)
             {
                 this.SyncCancelPermissionRequestWithPayRoll(branchConnectionString, payrollConnectionString, permissionNeedApprove, permissionRequestId);
                 return;
@@ -66,7 +66,7 @@ namespace DAL.Workflow.Repositories
                     TimeTo = s.TimeTo.ToString().Substring(0, 5),
                     TotalMinutes = s.TotalMinutes,
                     MainType = s.MainType,
-                    Status = s.Status == null ? (int?)(null) : (int)s.Status,
+                    Status = s.Status,
                     TotalMinutesActual = s.TotalMinutesActual,
                     CurrentBalance = s.CurrentBalance,
                     NewBalance = s.NewBalance,
@@ -83,7 +83,7 @@ namespace DAL.Workflow.Repositories
                     ChangeDate = s.ChangeDate,
                     AddDate = s.AddDate,
                     Reason = s.Reason.Replace("'","`"),
-                    InsteadOfTimeSignCode = s.InsteadTimeSignCode == null ? (byte?)(null) : (byte)(s.InsteadTimeSignCode ?? 0),
+                    InsteadOfTimeSignCode = s.InsteadTimeSignCode,
                     PartCode = s.PartShiftNo
                 }).ToList();
 
@@ -424,7 +424,7 @@ namespace DAL.Workflow.Repositories
             {
                 string sqlText = " Select ConfigValue from ConfigParameter where configkey='" +
                                       Convert.ToString(ConfigParametersKeys.SyncUsedWebTransaction) + "'";
-                 isWebTransaction = Convert.ToBoolean(DapperDataLayer.Query<string>(branchConnectionString, sqlText.ToString(), null).FirstOrDefault());
+                 isWebTransaction = Convert.ToBoolean(DapperDataLayer.Query<string>(branchConnectionString, sqlText, null).FirstOrDefault());
             }
             catch (Exception )
             {}
@@ -477,7 +477,7 @@ namespace DAL.Workflow.Repositories
                     vacationRequest.Approved1Comment = lastSigner?.SignComment;
                     vacationRequest.Approved1Date = lastSigner?.SignDate;
 
-                    if (vacationRequest.MainType == 0)
+                    if (vacationRequest.MainType == (int)MainTypes.Approval)
                     {
                         vacationRequest.Comment = vacationRequest.Comment.Replace("'", "`");
                     }
@@ -492,7 +492,7 @@ namespace DAL.Workflow.Repositories
                     // InvalidOperationException.
                     if (vacationRequest.ShowVacationTime.Value)
                     {
-                        if (vacationRequest.MainType == 0)
+                        if (vacationRequest.MainType == (int)MainTypes.Approval)
                         {
                              // Checks whether the period before the request's period is closed.
                              // January wraps to December of the prior year: PYear 2024, Period 1
@@ -500,7 +500,7 @@ namespace DAL.Workflow.Repositories
                              // the same year.
                              var queryIsClose = string.Format("select * from  Closing  where PYear = {0} and Period={1}", vacationRequest.Period == 1 ? vacationRequest.PYear - 1 : vacationRequest.PYear, vacationRequest.Period == 1 ? (byte)12 : vacationRequest.Period - 1);
 
-                            if (DapperDataLayer.Query<bool>(payrollConnectionString, queryIsClose.ToString(), null).Any())
+                            if (DapperDataLayer.Query<bool>(payrollConnectionString, queryIsClose, null).Any())
                             {
                                 addMissionTransaction = true;
                                 // Band code and amount are resolved from the branch database
@@ -561,7 +561,7 @@ namespace DAL.Workflow.Repositories
         /// </summary>
         private void ManageEmployeeTransaction(string payrollConnectionString , bool isWebTransaction, VacationRequestModel vacationRequest, TransactionsModel trans, bool addMissionTransaction, double maxSerial)
         {
-            if (vacationRequest.MainType == 1 &&
+            if (vacationRequest.MainType == (int)MainTypes.Negation &&
                  vacationRequest.CancelRequestNumber > 0)
             {
                 // maxSerial is the serial just given to the cancellation request, so the original
@@ -587,7 +587,7 @@ namespace DAL.Workflow.Repositories
                 return;
             }
 
-            if (vacationRequest.MainType == 0 && addMissionTransaction)
+            if (vacationRequest.MainType == (int)MainTypes.Approval && addMissionTransaction)
             {
                 this.AddMissionAmountToTransaction(vacationRequest, payrollConnectionString,
                     trans, isWebTransaction);
