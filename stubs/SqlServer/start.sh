@@ -11,9 +11,10 @@ fi
 version=$(ls /usr/lib/postgresql | sort -n | tail -1)
 pg_lsclusters -h | grep -q "^$version main" || $sudo pg_createcluster "$version" main >/dev/null
 if ! pg_lsclusters -h | grep -q "^$version main .* online"; then
-  # a socket lock left by a server that no longer runs (a restored machine) blocks the start
+  # a socket lock left by a server that no longer runs (a restored machine, or one killed and
+  # not yet reaped) blocks the start; as pg_ctlcluster does, a server runs if its cmdline says so
   for lock in /var/run/postgresql/.s.PGSQL.*.lock; do
-    [ -e "$lock" ] && [ "$(ps -p "$(head -1 "$lock")" -o comm= 2>/dev/null)" != postgres ] && $sudo rm -f "$lock" "${lock%.lock}"
+    [ -e "$lock" ] && ! grep -qsw postgres "/proc/$(head -1 "$lock")/cmdline" && $sudo rm -f "$lock" "${lock%.lock}"
   done
   $sudo pg_ctlcluster "$version" main start
 fi
